@@ -29,7 +29,7 @@ namespace Launchy2Skype
         private void InitializeComponent()
         {
             this.elementHost1 = new System.Windows.Forms.Integration.ElementHost();
-            this.optionsDialog1 = new Launchy2Skype.OptionsDialog();
+            this.optionsDialog1 = new global::Launchy2Skype.OptionsDialog();
             this.SuspendLayout();
             // 
             // elementHost1
