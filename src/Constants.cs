@@ -19,6 +19,7 @@ namespace Launchy2Skype
             public const string GET_CHAT = "GET CHAT {0}";
             public const string GET_CHAT_FRIENDLYNAME = "GET CHAT {0} FRIENDLYNAME";
             public const string GET_CHAT_STATUS = "GET CHAT {0} STATUS";
+            public const string GET_SKYPEVERSION = "GET SKYPEVERSION";
         }
 
         /// <summary>

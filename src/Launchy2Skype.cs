@@ -59,9 +59,19 @@ namespace Launchy2Skype
                     commandsThread = new System.Threading.Thread(() =>
                     {
                         var cmdMgr = CommandsManager.Instance;
+                        cmdMgr.SkypeVersionReceived += Instance_SkypeVersionReceived;
+                        cmdMgr.UserAddedReceived += Instance_UserAddedReceived;
+                        cmdMgr.UserFullnameReceived += Instance_UserFullnameReceived;
+                        cmdMgr.UserDisplaynameReceived += Instance_UserDisplaynameReceived;
+                        cmdMgr.UserOnlineStatusReceived += Instance_UserOnlineStatusReceived;
+                        cmdMgr.LastUserAdded += Instance_LastUserAdded;
+                        cmdMgr.ChatAddedReceived += Instance_ChatAddedReceived;
+                        cmdMgr.ChatStatusReceived += Instance_ChatStatusReceived;
+                        cmdMgr.ChatFriendlyNameReceived += Instance_ChatFriendlyNameReceived;
 
                         // Get the skype instance
                         skype = new SkypeClass();
+                        skype.Reply += cmdMgr.HandleCommand;
 
                         // Kept as an event so getResults can retry the attach from the host's
                         // thread while not yet attached.
@@ -82,6 +92,30 @@ namespace Launchy2Skype
                     // tracked separately.
                     this.pluginInitialized = true;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Attaches once the client runs, or always when forced; a failed attach stays detached, so
+        /// that the next search tries again. The version request starts the chain of searches.
+        /// </summary>
+        private void internalInit()
+        {
+            lock (attachedToSkypeLock)
+            {
+                if (this.attachedToSkype || !(skype.Client.IsRunning || this.forceSkypeClientAttach))
+                    return;
+                try
+                {
+                    skype.Attach(8, true);
+                }
+                catch (System.Runtime.InteropServices.COMException)
+                {
+                    return;
+                }
+                this.attachedToSkype = true;
+                // Sent with no id: the manager knows the version reply by its exact command text.
+                skype.SendCommand(new SKYPE4COMLib.Command() { Command = Constants.Commands.GET_SKYPEVERSION });
             }
         }
 
