@@ -62,10 +62,10 @@ namespace Launchy2Skype
             RegexOptions.Compiled);
 
         /// <summary>
-        /// Each match is either an id that starts with '#' and runs up to a comma, or a lone space
-        /// whose empty group is skipped later.
+        /// Each match is either an id that starts with '#' and runs up to a comma or to the end of
+        /// the reply, or a lone space whose empty group is skipped later.
         /// </summary>
-        private static Regex regexSearchChats = new Regex("(?<chatId>#.+?),| ",
+        private static Regex regexSearchChats = new Regex("(?<chatId>#.+?)(?:,|$)| ",
             RegexOptions.Compiled);
 
         #endregion

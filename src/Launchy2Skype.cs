@@ -283,13 +283,16 @@ namespace Launchy2Skype
 
         /// <summary>
         /// Takes the text inside the last parentheses after dropping the final character. Example:
-        /// "Ann Lee (alee)" gives "alee". With no '(' it returns empty.
+        /// "Skype > Ann Lee (alee)" gives "alee". With no '(' the path is that of a contact with no
+        /// names, "Skype > zed", and the text after the '>' is the username: "zed".
         /// </summary>
         private string GetUsernameFromFullPath(string fullPath)
         {
             if (string.IsNullOrEmpty(fullPath))
                 return string.Empty;
 
+            if (fullPath.IndexOf('(') < 0)
+                return fullPath.Substring(fullPath.IndexOf('>') + 1).Trim();
             fullPath = fullPath.Substring(0, fullPath.Length - 1);
             int start = fullPath.LastIndexOf('(') + 1;
             if (start == 0)
