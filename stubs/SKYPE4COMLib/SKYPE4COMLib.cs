@@ -92,7 +92,7 @@ namespace SKYPE4COMLib
                 Reply(answer);
         }
 
-        private static string Answer(string text)
+        private string Answer(string text)
         {
             var lines = ReadLines();
             if (text == "SEARCH FRIENDS")
@@ -112,12 +112,11 @@ namespace SKYPE4COMLib
             return "ERROR 2 Unknown command";
         }
 
-        private static List<string> ReadLines()
+        private List<string> ReadLines()
         {
-            string path = Environment.GetEnvironmentVariable("SKYPE_CONTACTS");
-            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            if (!client.IsRunning)
                 return new List<string>();
-            return File.ReadAllLines(path).Select(line => line.Trim()).Where(line => line.Length > 0).ToList();
+            return File.ReadAllLines(Environment.GetEnvironmentVariable("SKYPE_CONTACTS")).Select(line => line.Trim()).Where(line => line.Length > 0).ToList();
         }
 
         /// <summary>The ids of the file's objects of one kind, in the order they first appear.</summary>
