@@ -56,9 +56,9 @@ namespace Launchy2Skype
 
         /// <summary>
         /// Expects a reply like "#5 FRIENDS alice, bob"; everything after the second word is the
-        /// comma-separated username list.
+        /// comma-separated username list, which may be empty.
         /// </summary>
-        private static Regex regexSearchFriends = new Regex("#\\d+ \\w+ (?<users>.+)",
+        private static Regex regexSearchFriends = new Regex("#\\d+ \\w+ (?<users>.*)",
             RegexOptions.Compiled);
 
         /// <summary>

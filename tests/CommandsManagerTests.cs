@@ -103,13 +103,14 @@ namespace Launchy2Skype.Tests
         }
 
         [Fact]
-        public void ASecondFriendsSearchAnnouncesOnlyNewUsers()
+        public void EachFriendsSearchEndsTheListAndAnnouncesOnlyNewUsers()
         {
-            Reply(1, "SEARCH FRIENDS", "USERS alee");
+            Reply(1, "SEARCH FRIENDS", "USERS ");
+            Reply(2, "SEARCH FRIENDS", "USERS alee");
             var alee = manager.friends["alee"];
-            Reply(2, "SEARCH FRIENDS", "USERS alee, bsmith");
+            Reply(3, "SEARCH FRIENDS", "USERS alee, bsmith");
 
-            Assert.Equal(new[] { "user alee", "last user", "user bsmith", "last user" }, events);
+            Assert.Equal(new[] { "last user", "user alee", "last user", "user bsmith", "last user" }, events);
             Assert.Same(alee, manager.friends["alee"]);
         }
     }
