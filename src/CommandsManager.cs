@@ -105,8 +105,8 @@ namespace Launchy2Skype
         #endregion
 
         /// <summary>
-        /// Every exception is swallowed, so a malformed reply or a throwing handler ends processing
-        /// of that reply without any sign.
+        /// An exception from a malformed reply or a throwing handler ends processing of that reply;
+        /// it is written to the trace and goes no further.
         /// </summary>
         public void HandleCommand(Command cmd)
         {
@@ -265,7 +265,7 @@ namespace Launchy2Skype
                 else if (commandText.EndsWith(" search chats"))
                 {
                     // Substring(1) drops the first character before matching; an empty reply
-                    // throws here and is swallowed below.
+                    // throws here and is traced below.
                     MatchCollection results = regexSearchChats.Matches(replyText.Substring(1));
 
                     foreach (Match m in results)
@@ -292,7 +292,10 @@ namespace Launchy2Skype
                 }
 
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+            }
         }
     }
 }
