@@ -59,12 +59,12 @@ namespace Launchy2Skype.SkypeDTO
         /// </summary>
         public override string ToString()
         {
-            string nfd = this.NameForDisplay;
+            string nameForDisplay = this.NameForDisplay;
 
-            if (string.IsNullOrEmpty(nfd))
+            if (string.IsNullOrEmpty(nameForDisplay))
                 return Username;
             else
-                return string.Format("{0} ({1})", nfd, Username);
+                return string.Format("{0} ({1})", nameForDisplay, Username);
         }
 
         public string ToString(bool shortName)
