@@ -118,7 +118,6 @@ namespace Launchy2Skype
                 string replyText = cmd.Reply;
 
                 string chatId;
-                string userName;
                 string[] usernames;
                 SkypeUser user;
                 SkypeChat chat;
@@ -140,7 +139,7 @@ namespace Launchy2Skype
                             match = regexChatStatus.Match(replyText);
                             // The chat must already be known from a chat search, otherwise the
                             // reply is ignored.
-                            if (match.Success && chats.TryGetValue((chatId = match.Groups["chatId"].Value), out chat))
+                            if (match.Success && chats.TryGetValue(match.Groups["chatId"].Value, out chat))
                             {
                                 switch (match.Groups["status"].Value)
                                 {
@@ -167,7 +166,7 @@ namespace Launchy2Skype
                         if (ChatFriendlyNameReceived != null)
                         {
                             match = regexChatFriendlyName.Match(replyText);
-                            if (match.Success && chats.TryGetValue((chatId = match.Groups["chatId"].Value), out chat))
+                            if (match.Success && chats.TryGetValue(match.Groups["chatId"].Value, out chat))
                             {
                                 ChatFriendlyNameReceived(new ChatFriendlyNameCommandEventArgs
                                 {
@@ -186,7 +185,7 @@ namespace Launchy2Skype
                     if (UserOnlineStatusReceived != null)
                     {
                         match = regexUserOnlineStatus.Match(replyText);
-                        if (match.Success && friends.TryGetValue((userName = match.Groups["user"].Value), out user))
+                        if (match.Success && friends.TryGetValue(match.Groups["user"].Value, out user))
                         {
                             switch (match.Groups["status"].Value)
                             {
@@ -213,7 +212,7 @@ namespace Launchy2Skype
                         if (UserFullnameReceived != null)
                         {
                             match = regexUserFullname.Match(replyText);
-                            if (match.Success && friends.TryGetValue((userName = match.Groups["user"].Value), out user))
+                            if (match.Success && friends.TryGetValue(match.Groups["user"].Value, out user))
                             {
                                 UserFullnameReceived(new UserFullnameCommandEventArgs { User = user, Fullname = match.Groups["name"].Value });
                             }
@@ -226,7 +225,7 @@ namespace Launchy2Skype
                         if (UserDisplaynameReceived != null)
                         {
                             match = regexUserDisplayname.Match(replyText);
-                            if (match.Success && friends.TryGetValue((userName = match.Groups["user"].Value), out user))
+                            if (match.Success && friends.TryGetValue(match.Groups["user"].Value, out user))
                             {
                                 UserDisplaynameReceived(new UserDisplaynameCommandEventArgs { User = user, Displayname = match.Groups["name"].Value });
                             }
